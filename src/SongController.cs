@@ -68,9 +68,9 @@ using UnityEngine;
                     code = components_for_song[i].Substring(cod_1 + 1, (c5 - c6) - 2);
                     note = components_for_song[i].Substring(0, cod_1);
                 }
-                // Without a bracket code, one slot is used. For multi-letter codes the start value
-                // of 1 is added to the letter counts, so "KK" gives 1 + 2 + 2 = 5 slots.
-                float iterator = 1f;
+                // Without a bracket code, one slot is used. Multi-letter codes sum their letter
+                // counts from 0, as the first-hand pass does, so "KL" gives 2 + 1 = 3 slots.
+                float iterator = 0f;
                 if (code.Length == 1)
                 {
                     iterator = GetCountNoteInCode(code);
@@ -163,8 +163,7 @@ using UnityEngine;
                     code = components[position_notes];
                 }
                 _note.cod = code;
-                // Here the count starts at 0, unlike the second-hand pass, so "KK" consumes 4
-                // second-hand slots; the two passes can fall out of step.
+                // Counted from 0 as in the second-hand pass, so "KK" consumes 4 second-hand slots.
                 float iterator = 0;
                 if (code.Length == 1)
                 {

@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the game keep static state: one scene at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as a fresh process would, with its own saves, and plays it like a player.
+/// </summary>
+static class TestGame
+{
+    public static string NewPrefs()
+    {
+        return PlayerPrefs.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
+    }
+
+    /// <summary>Opens the game on the saves at PlayerPrefs.path.</summary>
+    public static GameScene Open()
+    {
+        SongController.listLoadedSongDatas.Clear();
+        StaticUserData.score = 0;
+        return new GameScene();
+    }
+
+    /// <summary>Everything the game printed (sounds, URLs, looks) while act ran.</summary>
+    public static string Capture(Action act)
+    {
+        StringWriter output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            act();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
+    /// <summary>Touches the tile 10 pixels above its bottom edge.</summary>
+    public static string Tap(GameScene game, NodeData tile)
+    {
+        var r = game.ScreenRect(tile);
+        return Capture(() => game.Run(FormattableString.Invariant($"tap {(r.x0 + r.x1) / 2} {Math.Max(r.y0, 0) + 10}")));
+    }
+
+    public static string Look(GameScene game) => Capture(() => game.Run("look"));
+}
