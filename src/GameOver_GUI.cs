@@ -85,6 +85,7 @@ public class GameOver_GUI : MonoBehaviour {
         // twice per round would not add twice, because score is then 0.
         StaticUserData.total_score += StaticUserData.score;
         score_txt.text = StaticUserData.score.ToString ();
+        total_score_txt.text = StaticUserData.total_score.ToString ();
         StaticUserData.score = 0;
         SaveManager.GetInstance().SM_setTotalScore (StaticUserData.total_score);
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -49,4 +50,33 @@ static class TestGame
     }
 
     public static string Look(GameScene game) => Capture(() => game.Run("look"));
+
+    public static string[] Lines(string output) => output.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+
+    /// <summary>
+    /// Plays as a player would until done, asked every frame: taps the lowest untapped tile and holds
+    /// a long one until the finger passes its top. Returns what was printed.
+    /// </summary>
+    public static string AutoPlay(GameScene game, Func<bool> done)
+    {
+        PlayMap map = game.core.mc_PlayMap;
+        return Capture(() =>
+        {
+            for (int guard = 0; guard < 5000 && !done() && map.isGenerateSong; guard++)
+            {
+                NodeData next = map.listNodesInWork.Where(nd => !nd.isUse).OrderBy(nd => nd.tr.position.y).FirstOrDefault();
+                if (next == null || game.ScreenRect(next).y0 > 760)
+                {
+                    game.Frames(1);
+                    continue;
+                }
+                Tap(game, next);
+                while (next.listSecondHandPoints.Count > 0 && !done() && game.camera.ScreenToWorldPoint(Input.mousePosition).y + 1.19f <= next.top_point.position.y)
+                {
+                    game.Frames(1);
+                }
+                game.Run("release");
+            }
+        });
+    }
 }
