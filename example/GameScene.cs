@@ -160,10 +160,14 @@ public class GameScene
         for (int i = 0; i < count && !quit; i++) Engine.Frame();
     }
 
-    /// <summary>Drags the song list's content to y, firing its scroll handler on the way.</summary>
+    /// <summary>
+    /// Drags the song list's content to y, firing its scroll handler on the way; like a ScrollRect it
+    /// keeps the content, one 200-unit row per song, within the seven rows that show.
+    /// </summary>
     void Scroll(float y)
     {
         RectTransform content = core.mc_Menu_GUI.content_screoll_ui;
+        y = Math.Clamp(y, 480, 480 + Math.Max(0, SongController.listLoadedSongDatas.Count - 7) * 200);
         while (content.gameObject.activeInHierarchy && content.anchoredPosition.y != y)
         {
             float step = Math.Clamp(y - content.anchoredPosition.y, -50, 50);

@@ -95,6 +95,7 @@ public class Core : MonoBehaviour {
             subj = "Мой рекорд";
             body = "Мой рекорд в 'Piano II' " + StaticUserData.total_score;
         }
+        Application.OpenURL ("mailto:?subject=" + System.Uri.EscapeDataString (subj) + "&body=" + System.Uri.EscapeDataString (body));
     }
 
     public void Like_btn() {
@@ -112,6 +113,8 @@ public class Core : MonoBehaviour {
             // Menu_GUI.OpenAds_Store checks this key and stays closed once it is 1.
             PlayerPrefs.SetInt ("Ads", 1);
             mc_Menu_GUI.CloseAds_Store ();
+            UpdateScores ();
+            SaveManager.GetInstance().SM_setTotalScore (StaticUserData.total_score);
         }
     }
 
@@ -202,6 +205,7 @@ public class Core : MonoBehaviour {
         // Scores and song data are saved even when the buy fails for lack of points.
         UpdateScores ();
         SaveManager.GetInstance().SM_setSongsData ();
+        SaveManager.GetInstance().SM_setTotalScore (StaticUserData.total_score);
     }
 
     public int GetStorePriceFromId(int _id) {
