@@ -204,7 +204,7 @@ public class GameScene
     /// <summary>A tile's rectangle in screen pixels, origin bottom-left.</summary>
     public (float x0, float y0, float x1, float y1) ScreenRect(NodeData nd)
     {
-        Bounds b = nd.GetComponent<BoxCollider2D>().worldBounds;
+        Bounds b = nd.GetComponent<BoxCollider2D>().bounds;
         Vector3 min = camera.WorldToScreenPoint(b.min), max = camera.WorldToScreenPoint(b.max);
         return (min.x, min.y, max.x, max.y);
     }

@@ -23,7 +23,7 @@ namespace UnityEngine
         /// <summary>Removes the object from the scene at the end of the frame.</summary>
         public static void Destroy(Object obj)
         {
-            Engine.destroyQueue.Add((obj as Component)?.gameObject ?? (GameObject)obj);
+            Engine.destroyQueue.Add((GameObject)obj);
         }
     }
 
@@ -130,8 +130,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent => parentTransform;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         /// <summary>Links the transform under a new parent; its local position stays as it is.</summary>
         public void SetParent(Transform newParent)

@@ -11,7 +11,6 @@ namespace UnityEngine
         public static Vector2 right => new Vector2(1, 0);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => $"({x:0.00}, {y:0.00})";
     }
 
     public struct Vector3
@@ -43,8 +42,6 @@ namespace UnityEngine
             Vector3 dir = na * (float)Math.Cos(angle) + side * (float)Math.Sin(angle);
             return dir * (la + (lb - la) * t);
         }
-
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     public struct Quaternion

@@ -125,7 +125,8 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        internal virtual Bounds bounds => new Bounds();
+        /// <summary>The collider's box in world units.</summary>
+        public virtual Bounds bounds => new Bounds();
     }
 
     public class BoxCollider2D : Collider2D
@@ -133,7 +134,7 @@ namespace UnityEngine
         public Vector2 size = new Vector2(1, 1);
         public Vector2 offset;
 
-        internal override Bounds bounds
+        public override Bounds bounds
         {
             get
             {
@@ -143,9 +144,6 @@ namespace UnityEngine
                 return new Bounds { min = c - half, max = c + half };
             }
         }
-
-        /// <summary>The box in world units, for the host.</summary>
-        public Bounds worldBounds => bounds;
     }
 
     public struct RaycastHit2D
