@@ -183,9 +183,16 @@ namespace UnityEngine
             Call("Awake");
         }
 
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+
+        /// <summary>Calls the parameterless method of that name, if the script has one; looked up once per type.</summary>
         internal void Call(string method)
         {
-            MethodInfo m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            if (!methods.TryGetValue((GetType(), method), out MethodInfo m))
+            {
+                m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                methods[(GetType(), method)] = m;
+            }
             if (m != null) ((Action)Delegate.CreateDelegate(typeof(Action), this, m))();
         }
 

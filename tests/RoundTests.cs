@@ -51,7 +51,7 @@ public class RoundTests
 
         string held = TestGame.Tap(game, k) + TestGame.Capture(() =>
         {
-            while (game.camera.ScreenToWorldPoint(Input.mousePosition).y + 1.19f <= k.top_point.position.y) game.Frames(1);
+            while (TestGame.BelowTop(game, k)) game.Frames(1);
             game.Frames(1);
         });
         Assert.Equal(new[] { "sound: f1", "sound: f", "sound: a" }, TestGame.Lines(held));

@@ -51,6 +51,9 @@ static class TestGame
 
     public static string Look(GameScene game) => Capture(() => game.Run("look"));
 
+    /// <summary>Whether a held finger (as NodeData reads it, 1.19 ahead) has yet to pass the tile's top.</summary>
+    public static bool BelowTop(GameScene game, NodeData tile) => game.camera.ScreenToWorldPoint(Input.mousePosition).y + 1.19f <= tile.top_point.position.y;
+
     public static string[] Lines(string output) => output.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
 
     /// <summary>
@@ -71,7 +74,7 @@ static class TestGame
                     continue;
                 }
                 Tap(game, next);
-                while (next.listSecondHandPoints.Count > 0 && !done() && game.camera.ScreenToWorldPoint(Input.mousePosition).y + 1.19f <= next.top_point.position.y)
+                while (next.listSecondHandPoints.Count > 0 && !done() && BelowTop(game, next))
                 {
                     game.Frames(1);
                 }
