@@ -183,9 +183,8 @@ public class NodeData : MonoBehaviour {
 
                         if (startPizzIndex != 0) //pizz and notes
                         {
-                            // float.Parse follows the current culture, so the decimal mark in the
-                            // song data must match it.
-                            float time__ = float.Parse (_note_only_temp.Substring (0, startPizzIndex));
+                            // The song data writes the delay with a dot, whatever the device's culture.
+                            float time__ = float.Parse (_note_only_temp.Substring (0, startPizzIndex), System.Globalization.CultureInfo.InvariantCulture);
                             StartCoroutine (PlayCascadSecondHend (nt2, time__));
                         } else {
                             SoundController.GetInstance ().PlayNoteSecondHand (nt2);

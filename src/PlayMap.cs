@@ -75,9 +75,9 @@ public class PlayMap : MonoBehaviour
 					RaycastHit2D hit = Physics2D.Raycast(new Vector2(wp.x, wp.y), Vector2.zero, 0, mask);
                     if (hit.collider == null)
                     {
-                        // A touch that hits nothing on layer 8 stops processing of the remaining
-                        // touches this frame instead of ending the round.
-                        return;
+                        // A touch that hits nothing on layer 8 is skipped; the remaining touches
+                        // are still processed and the round does not end.
+                        continue;
                     }
                     //Если попали в ноту
                     if (hit.collider.CompareTag("Note"))
@@ -500,8 +500,8 @@ public class PlayMap : MonoBehaviour
     NodeData InstanceNode(string _length_id, bool isBonusActive = false)
     {
         // "U" marks a note with no explicit code and takes the long variant of the current base
-        // beat.
-        if (_length_id == "U")
+        // beat; the caller has joined the base beat to it.
+        if (_length_id == "U_" + baseBeats)
         {
             _length_id = "L_" + baseBeats;
         }

@@ -38,9 +38,10 @@ public class SaveManager : MonoBehaviour {
 
             int idPrices = Core.GetInstance().GetStorePriceFromId(_sd.id_song);
 
-            // Missing data or fewer entries than loaded songs resets every song: free songs (price
-            // 0) open, stars 0. The saved entries are matched to songs only by position.
-            if (isDefaultSetSongData || songs.Length < SongController.listLoadedSongDatas.Count)
+            // A song with no saved entry (missing data, or a song added since the last save) gets
+            // the defaults: free songs (price 0) open, stars 0. The saved entries are matched to
+            // songs only by position.
+            if (isDefaultSetSongData || i >= songs.Length)
             {
                 _sd.isOpen = (idPrices == 0) ? true : false;
                 _sd.stars = 0;

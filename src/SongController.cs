@@ -135,7 +135,7 @@ using UnityEngine;
                     {
                         time_delay = "0";
                     }
-                    _note.time_delay_for_firsthand_notes = float.Parse(time_delay);
+                    _note.time_delay_for_firsthand_notes = float.Parse(time_delay, System.Globalization.CultureInfo.InvariantCulture);
                     //Парсим или парсим получаем звуки первой руки
                     string[] components_for_first_notes = list_audio_nodes.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                     for (int i = 0; i < components_for_first_notes.Length; i++)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -26,20 +27,35 @@ public class RoundTests
     [Fact]
     public void TapSoundsTheTilesNotesScoresStartsTheScrollAndFadesAShortTile()
     {
-        GameScene game = Play("0.1(c1.e1)[L],(d1.f1)[L],g1[L],c1[L],e1[L],g1[L],c1[L],e1[L],g1[L],c1[L],e1[L]",
-            "0.1(c.e)[L],(d.f)[L],g[L],c[L],e[L],g[L],c[L],e[L],g[L],c[L],e[L]");
-        NodeData first = Work(game)[0], second = Work(game)[1];
+        // The song's 0.1 s cascades read alike on a device whose decimal mark is a comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            // A bare U is a short tile that sounds its second hand alone.
+            GameScene game = Play("0.1(c1.e1)[L],(d1.f1)[L],U,c1[L],e1[L],g1[L],c1[L],e1[L],g1[L],c1[L],e1[L]",
+                "0.1(c.e)[L],(d.f)[L],g[L],c[L],e[L],g[L],c[L],e[L],g[L],c[L],e[L]");
+            NodeData first = Work(game)[0], second = Work(game)[1], third = Work(game)[2];
 
-        Assert.Equal(new[] { "sound: c1", "sound: c" }, TestGame.Lines(TestGame.Tap(game, first)));
-        Assert.Equal(new[] { "sound: e1", "sound: e" }, TestGame.Lines(TestGame.Capture(() => game.Frames(6))));
-        Assert.Equal("1", game.core.score_GUI.text);
-        Assert.True(game.core.mc_MoveCamera.IsMove());
-        Assert.True(first.isUse);
-        Assert.InRange(first.spr.color.a, 0, 0.7f);
+            Assert.Equal(new[] { "sound: c1", "sound: c" }, TestGame.Lines(TestGame.Tap(game, first)));
+            Assert.Equal(new[] { "sound: e1", "sound: e" }, TestGame.Lines(TestGame.Capture(() => game.Frames(6))));
+            Assert.Equal("1", game.core.score_GUI.text);
+            Assert.True(game.core.mc_MoveCamera.IsMove());
+            Assert.True(first.isUse);
+            Assert.InRange(first.spr.color.a, 0, 0.7f);
 
-        game.Run("release");
-        Assert.Equal(new[] { "sound: d1", "sound: f1", "sound: d", "sound: f" }, TestGame.Lines(TestGame.Tap(game, second)));
-        Assert.Equal("2", game.core.score_GUI.text);
+            game.Run("release");
+            Assert.Equal(new[] { "sound: d1", "sound: f1", "sound: d", "sound: f" }, TestGame.Lines(TestGame.Tap(game, second)));
+            Assert.Equal("2", game.core.score_GUI.text);
+
+            game.Run("release");
+            Assert.Equal("L_0.5", third.cod_id);
+            Assert.Equal(new[] { "sound: g" }, TestGame.Lines(TestGame.Tap(game, third)));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

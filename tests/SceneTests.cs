@@ -9,7 +9,8 @@ public class SceneTests
     {
         TestGame.NewPrefs();
         PlayerPrefs.SetInt("total_score", 150);
-        PlayerPrefs.SetString("SongsData", "2,True^0,True^0,True^0,False^1,True^0,False^0,False^0,False^0,False^0,False^");
+        // Saved before the tenth song was added: the nine saved songs keep their stars and purchases.
+        PlayerPrefs.SetString("SongsData", "2,True^0,True^0,True^0,False^1,True^0,False^0,False^0,False^0,False^");
         GameScene game = TestGame.Open();
 
         string menu = TestGame.Look(game);
