@@ -58,8 +58,7 @@ public class MoveCamera : MonoBehaviour {
     public void ReposCamera() {
         tr.position = new Vector3(0,0,-10);
         last_transforms = 1;
-        // Must match distance_bg_shift so the tiles start flush.
-        listBgs[1].position = new Vector3 (0, 9.83f, listBgs[1].position.z);
+        listBgs[1].position = new Vector3 (0, distance_bg_shift, listBgs[1].position.z);
         listBgs[0].position = new Vector3 (0, 0, listBgs[0].position.z);
     }
 
