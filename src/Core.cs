@@ -67,11 +67,11 @@ public class Core : MonoBehaviour {
         // Fades alpha at 3 per second, so a full fade takes about a third of a second; isFade true
         // darkens, false clears.
         if (isFaderActive) {
-            int vl = -1;
+            int direction = -1;
             if (isFade) {
-                vl = 1;
+                direction = 1;
             }
-            sp_fader.color = new Color (0, 0, 0, sp_fader.color.a + Time.deltaTime * vl * 3);
+            sp_fader.color = new Color (0, 0, 0, sp_fader.color.a + Time.deltaTime * direction * 3);
             if (isFade) {
                 if (sp_fader.color.a >= 1) {
                     isFaderActive = false;

@@ -27,9 +27,9 @@ public class LampAnim : MonoBehaviour {
         // little under a second.
         for (float curTimer = 0; curTimer < MaxTimer; curTimer += (Time.deltaTime + .005f)) {
             // The target is read each step so it follows the score text if it moves.
-            Vector3 pointMouse = Core.GetInstance().score_GUI.transform.position;
-            pointMouse.z = 0;
-            transform.position = Vector3.Slerp(end_1, pointMouse, curTimer);
+            Vector3 pointScore = Core.GetInstance().score_GUI.transform.position;
+            pointScore.z = 0;
+            transform.position = Vector3.Slerp(end_1, pointScore, curTimer);
             yield return new WaitForSeconds(0.01f);
         }
 

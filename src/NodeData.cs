@@ -174,20 +174,20 @@ public class NodeData : MonoBehaviour {
                     if (startPizzIndex != -1) {
                         int endPizzIndex = _note_only_temp.IndexOf (")", startPizzIndex);
 
-                        // nt2 is the text between the brackets; if there is no ")", the index is
-                        // -1 and the cut takes the rest of the string.
-                        int substringLength = _note_only_temp.Length - startPizzIndex + 1;
-                        int substringLength2 = _note_only_temp.Length - endPizzIndex;
+                        // pizz_notes is the text between the brackets: the length reduces to
+                        // endPizzIndex - startPizzIndex - 1.
+                        int lengthFromOpen = _note_only_temp.Length - startPizzIndex + 1;
+                        int lengthFromClose = _note_only_temp.Length - endPizzIndex;
 
-                        string nt2 = _note_only_temp.Substring (startPizzIndex + 1, substringLength - substringLength2 - 2);
+                        string pizz_notes = _note_only_temp.Substring (startPizzIndex + 1, lengthFromOpen - lengthFromClose - 2);
 
                         if (startPizzIndex != 0) //pizz and notes
                         {
                             // The song data writes the delay with a dot, whatever the device's culture.
-                            float time__ = float.Parse (_note_only_temp.Substring (0, startPizzIndex), System.Globalization.CultureInfo.InvariantCulture);
-                            StartCoroutine (PlayCascadSecondHend (nt2, time__));
+                            float time_delay = float.Parse (_note_only_temp.Substring (0, startPizzIndex), System.Globalization.CultureInfo.InvariantCulture);
+                            StartCoroutine (PlayCascadSecondHend (pizz_notes, time_delay));
                         } else {
-                            SoundController.GetInstance ().PlayNoteSecondHand (nt2);
+                            SoundController.GetInstance ().PlayNoteSecondHand (pizz_notes);
                         }
                     }
                 } else {

@@ -219,11 +219,11 @@ public class PlayMap : MonoBehaviour
         Vector3 M_1_second = Camera.main.ScreenToWorldPoint(new Vector3(w_offset * 3, 0, 0));
         listWayPositions.Add(M_1_second.x);
 
-        Vector3 M_1_free = Camera.main.ScreenToWorldPoint(new Vector3(w_offset * 5, 0, 0));
-        listWayPositions.Add(M_1_free.x);
+        Vector3 M_1_third = Camera.main.ScreenToWorldPoint(new Vector3(w_offset * 5, 0, 0));
+        listWayPositions.Add(M_1_third.x);
 
-        Vector3 D_1 = Camera.main.ScreenToWorldPoint(new Vector3(w_offset * 7, 0, 0));
-        listWayPositions.Add(D_1.x);
+        Vector3 M_1_fourth = Camera.main.ScreenToWorldPoint(new Vector3(w_offset * 7, 0, 0));
+        listWayPositions.Add(M_1_fourth.x);
 
         //Тут еще задал для кровых бордюров координаты relative камеры
         Transform _tr = Core.GetInstance().mc_MoveCamera.listBgs_borders_1[0];

@@ -36,14 +36,14 @@ public class SaveManager : MonoBehaviour {
         {
             SongData _sd = SongController.listLoadedSongDatas[i];
 
-            int idPrices = Core.GetInstance().GetStorePriceFromId(_sd.id_song);
+            int price = Core.GetInstance().GetStorePriceFromId(_sd.id_song);
 
             // A song with no saved entry (missing data, or a song added since the last save) gets
             // the defaults: free songs (price 0) open, stars 0. The saved entries are matched to
             // songs only by position.
             if (isDefaultSetSongData || i >= songs.Length)
             {
-                _sd.isOpen = (idPrices == 0) ? true : false;
+                _sd.isOpen = (price == 0) ? true : false;
                 _sd.stars = 0;
             }
             else
@@ -54,7 +54,7 @@ public class SaveManager : MonoBehaviour {
                 _sd.isOpen = bool.Parse(_elements[1]);
                 _sd.stars = int.Parse(_elements[0]);
             }
-            _sd.price_song = idPrices;
+            _sd.price_song = price;
         }
         if (isDefaultSetSongData)
         {

@@ -62,10 +62,10 @@ using UnityEngine;
                     int cod_2 = components_for_song[i].IndexOf("]", cod_1);
                     // The length passed to Substring reduces to cod_2 - cod_1 - 1, the text
                     // between the brackets.
-                    int c5 = components_for_song[i].Length - cod_1 + 1;
-                    int c6 = components_for_song[i].Length - cod_2;
+                    int length_from_open = components_for_song[i].Length - cod_1 + 1;
+                    int length_from_close = components_for_song[i].Length - cod_2;
 
-                    code = components_for_song[i].Substring(cod_1 + 1, (c5 - c6) - 2);
+                    code = components_for_song[i].Substring(cod_1 + 1, (length_from_open - length_from_close) - 2);
                     note = components_for_song[i].Substring(0, cod_1);
                 }
                 // Without a bracket code, one slot is used. Multi-letter codes sum their letter
@@ -126,10 +126,10 @@ using UnityEngine;
                 {
                     int d1 = components[position_notes].IndexOf("(");
                     int d2 = components[position_notes].IndexOf(")", d1);
-                    int c5 = components[position_notes].Length - d1 + 1;
-                    int c6 = components[position_notes].Length - d2;
+                    int length_from_open = components[position_notes].Length - d1 + 1;
+                    int length_from_close = components[position_notes].Length - d2;
 
-                    string list_audio_nodes = components[position_notes].Substring(d1 + 1, (c5 - c6) - 2);
+                    string list_audio_nodes = components[position_notes].Substring(d1 + 1, (length_from_open - length_from_close) - 2);
                     string time_delay = components[position_notes].Substring(0, d1);
                     if(string.IsNullOrEmpty(time_delay))
                     {
@@ -148,10 +148,10 @@ using UnityEngine;
                 {
 
                     int cod_2 = components[position_notes].IndexOf("]", cod_1);
-                    int c5 = components[position_notes].Length - cod_1 + 1;
-                    int c6 = components[position_notes].Length - cod_2;
+                    int length_from_open = components[position_notes].Length - cod_1 + 1;
+                    int length_from_close = components[position_notes].Length - cod_2;
 
-                    code = components[position_notes].Substring(cod_1 + 1, (c5 - c6) - 2);
+                    code = components[position_notes].Substring(cod_1 + 1, (length_from_open - length_from_close) - 2);
                     if (!components[position_notes].Contains("("))
                     {
                         _note.listNotesFirstHand.Add(components[position_notes].Substring(0, cod_1));
