@@ -19,8 +19,7 @@ public class LampAnim : MonoBehaviour {
 	IEnumerator rotationGoToMama() {
 
         Vector3 StartPosition = transform.position;
-        Vector3 RandomedEndPosition_1 = new Vector3(StartPosition.x + Random.Range(-.2f, .2f), StartPosition.y + Random.Range(.5f, -.5f), StartPosition.z);
-        end_1 = RandomedEndPosition_1;
+        end_1 = new Vector3(StartPosition.x + Random.Range(-.2f, .2f), StartPosition.y + Random.Range(.5f, -.5f), StartPosition.z);
 
         float MaxTimer = 1;
         // Each step adds frame time plus 0.005, and the yield waits 0.01 s, so the flight ends a

@@ -115,10 +115,9 @@ public class PlayMap : MonoBehaviour
                 return;
             }
             count_chack = 0;
-        Vector2 temp_point = new Vector2(0, 0);
 		// Screen point (0,0) is the bottom-left corner; casting right along that row finds any
 		// note that reached the bottom of the view.
-		Vector3 mp = Camera.main.ScreenToWorldPoint(temp_point);
+		Vector3 mp = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
 		int mask1 = 1 << 8;
 		RaycastHit2D[] hit1 = Physics2D.RaycastAll(new Vector2(mp.x, mp.y), Vector2.right, 100f,mask1);
             if (hit1.Length == 0)

@@ -43,7 +43,7 @@ public class SaveManager : MonoBehaviour {
             // songs only by position.
             if (isDefaultSetSongData || i >= songs.Length)
             {
-                _sd.isOpen = (price == 0) ? true : false;
+                _sd.isOpen = price == 0;
                 _sd.stars = 0;
             }
             else
@@ -79,7 +79,7 @@ public class SaveManager : MonoBehaviour {
         List<SongData> _songs = SongController.listLoadedSongDatas;
         for (int i = 0; i < _songs.Count; i++)
         {
-            str_result += string.Empty + _songs[i].stars + "," + _songs[i].isOpen.ToString() + "^";
+            str_result += _songs[i].stars + "," + _songs[i].isOpen.ToString() + "^";
         }
         PlayerPrefs.SetString("SongsData", str_result);
     }
