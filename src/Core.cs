@@ -135,9 +135,9 @@ public class Core : MonoBehaviour {
         }
     }
 
-    public void Play_btn(int _mode_index) {
+    public void Play_btn(int _id_song) {
         SoundController.GetInstance ().PlaySingle (SoundController.SingleType.MENU_CLICK);
-        current_song_id = _mode_index;
+        current_song_id = _id_song;
         // The game starts only when the screen is fully dark, through PlayAfterFinishAnim.
         FaderHide ();
     }
